@@ -1,7 +1,7 @@
 // Stand-in of the back end, for running and testing PriviZo.SDK.NetServices on this machine; not the
 // real server. It serves PhoneService at /Service/PhoneService.asmx (SOAP, SoapCore) and the SMS
 // success report at /Services/Controller.ashx, keeps what it gets in memory and prints a line for
-// each call that returns nothing. The LoginInfo cookie's value names the user.
+// what it stores. The LoginInfo cookie's value names the user.
 using System.Data;
 using System.ServiceModel;
 using System.Text.RegularExpressions;
@@ -161,8 +161,9 @@ public class PhoneService(IHttpContextAccessor http)
     [OperationContract(Action = "http://tempuri.org/InviteStatic")]
     public void InviteStatic(int num, string key)
     {
-        lock (tables) invites[key] = invites.GetValueOrDefault(key) + num;
-        Print($"InviteStatic: key={key} num={num} count={invites[key]}");
+        int count;
+        lock (tables) count = invites[key] = invites.GetValueOrDefault(key) + num;
+        Print($"InviteStatic: key={key} num={num} count={count}");
     }
 
     [OperationContract(Action = "http://tempuri.org/GetBookDownloadAddress")]
