@@ -105,9 +105,9 @@ namespace PriviZo.SDK.NetServices
         }
 
         [SoapDocumentMethod(Ns + "InviteStatic", RequestNamespace = Ns, ResponseNamespace = Ns, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
-        public void InviteStatic(int num, string key)
+        public int InviteStatic(int num, string key)
         {
-            this.Invoke("InviteStatic", new object[] { num, key });
+            return (int)this.Invoke("InviteStatic", new object[] { num, key })[0];
         }
 
         [SoapDocumentMethod(Ns + "GetBookDownloadAddress", RequestNamespace = Ns, ResponseNamespace = Ns, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]

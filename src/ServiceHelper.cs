@@ -503,7 +503,7 @@ namespace PriviZo.SDK.NetServices
             {
                 if (SourceService != null)
                 {
-                    SourceService.InviteStatic(num, key);
+                    return SourceService.InviteStatic(num, key);
                 }
             }
             catch { }

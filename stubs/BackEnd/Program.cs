@@ -159,11 +159,12 @@ public class PhoneService(IHttpContextAccessor http)
     public DataSet ExportOneWord(string key) => Load("Word", key);
 
     [OperationContract(Action = "http://tempuri.org/InviteStatic")]
-    public void InviteStatic(int num, string key)
+    public int InviteStatic(int num, string key)
     {
         int count;
         lock (tables) count = invites[key] = invites.GetValueOrDefault(key) + num;
         Print($"InviteStatic: key={key} num={num} count={count}");
+        return count;
     }
 
     [OperationContract(Action = "http://tempuri.org/GetBookDownloadAddress")]

@@ -122,4 +122,13 @@ public class ServiceHelperTests
         Assert.Equal(2, helper.ExportWord(key).Tables[0].Rows.Count);
         Assert.Equal(0, helper.ExportWord(NewKey()).Tables[0].Rows.Count);
     }
+
+    [Fact]
+    public void InviteStatic_GivesTheServicesCount()
+    {
+        string key = NewKey();
+        ServiceHelper helper = LoggedIn(key);
+        Assert.Equal(2, helper.InviteStatic(2, key));
+        Assert.Equal(5, helper.InviteStatic(3, key));
+    }
 }
