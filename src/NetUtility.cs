@@ -329,64 +329,66 @@ namespace PriviZo.SDK.NetServices
                 Directory.CreateDirectory(disPath);
 
                 //读取文件
-                ZipInputStream stream = new ZipInputStream(File.OpenRead(sourceFile));
-                ZipEntry entry;
-
-                //遍历条目
-                while ((entry = stream.GetNextEntry()) != null)
+                using (ZipInputStream stream = new ZipInputStream(File.OpenRead(sourceFile)))
                 {
-                    string targetPath = GetEntryPath(disPath, entry.Name);
-                    // Entries whose path resolves outside disPath, e.g. "../x.txt", are skipped,
-                    // not written.
-                    if (targetPath == null)
-                    {
-                        continue;
-                    }
+                    ZipEntry entry;
 
-                    //如果是文件夹
-                    if (entry.IsDirectory)
+                    //遍历条目
+                    while ((entry = stream.GetNextEntry()) != null)
                     {
-                        Directory.CreateDirectory(targetPath);
-                    }
-                    else
-                    {
-                        //取得文件名
-                        string name = Path.GetFileName(entry.Name);
-                        //取得路径名
-                        string path = entry.Name.Substring(0, entry.Name.Length - name.Length);
-                        string targetDir = Path.GetDirectoryName(targetPath);
-                        //如果该路径不存在则创建
-                        if (path != "" && !string.IsNullOrEmpty(targetDir) && !Directory.Exists(targetDir))
+                        string targetPath = GetEntryPath(disPath, entry.Name);
+                        // Entries whose path resolves outside disPath, e.g. "../x.txt", are skipped,
+                        // not written.
+                        if (targetPath == null)
                         {
-                            Directory.CreateDirectory(targetDir);
+                            continue;
                         }
 
-                        //复制文件
-                        if (name != string.Empty)
+                        //如果是文件夹
+                        if (entry.IsDirectory)
                         {
-                            //写入文件
-                            FileStream streamWriter = File.Create(targetPath);
-                            int size = 2048;
-                            byte[] data = new byte[2048];
-                            while (true)
+                            Directory.CreateDirectory(targetPath);
+                        }
+                        else
+                        {
+                            //取得文件名
+                            string name = Path.GetFileName(entry.Name);
+                            //取得路径名
+                            string path = entry.Name.Substring(0, entry.Name.Length - name.Length);
+                            string targetDir = Path.GetDirectoryName(targetPath);
+                            //如果该路径不存在则创建
+                            if (path != "" && !string.IsNullOrEmpty(targetDir) && !Directory.Exists(targetDir))
                             {
-                                // ZipInputStream returns only the current entry's data and gives 0
-                                // at its end.
-                                size = stream.Read(data, 0, data.Length);
-                                if (size > 0)
+                                Directory.CreateDirectory(targetDir);
+                            }
+
+                            //复制文件
+                            if (name != string.Empty)
+                            {
+                                //写入文件
+                                using (FileStream streamWriter = File.Create(targetPath))
                                 {
-                                    streamWriter.Write(data, 0, size);
-                                }
-                                else
-                                {
-                                    break;
+                                    int size = 2048;
+                                    byte[] data = new byte[2048];
+                                    while (true)
+                                    {
+                                        // ZipInputStream returns only the current entry's data and gives 0
+                                        // at its end.
+                                        size = stream.Read(data, 0, data.Length);
+                                        if (size > 0)
+                                        {
+                                            streamWriter.Write(data, 0, size);
+                                        }
+                                        else
+                                        {
+                                            break;
+                                        }
+                                    }
                                 }
                             }
-                            streamWriter.Close();
                         }
                     }
                 }
-                stream.Close();
                 return true;
             }
             catch
