@@ -146,32 +146,32 @@ namespace PriviZo.SDK.NetServices
         {
             using (MemoryStream stream = new MemoryStream(input))
             {
-                using (ZipInputStream stream2 = new ZipInputStream(stream))
+                using (ZipInputStream zipStream = new ZipInputStream(stream))
                 {
-                    using (MemoryStream stream3 = new MemoryStream())
+                    using (MemoryStream output = new MemoryStream())
                     {
-                        ZipEntry nextEntry = stream2.GetNextEntry();
+                        ZipEntry nextEntry = zipStream.GetNextEntry();
                         if (nextEntry != null)
                         {
                             byte[] buffer = new byte[0x1000];
                             while (true)
                             {
-                                int count = stream2.Read(buffer, 0, buffer.Length);
+                                int count = zipStream.Read(buffer, 0, buffer.Length);
                                 if (count <= 0)
                                 {
                                     break;
                                 }
-                                stream3.Write(buffer, 0, count);
+                                output.Write(buffer, 0, count);
                             }
                         }
-                        using (BinaryReader reader = new BinaryReader(stream3))
+                        using (BinaryReader reader = new BinaryReader(output))
                         {
-                            byte[] buffer2 = new byte[stream3.Length];
+                            byte[] result = new byte[output.Length];
                             // Writing left the position at the end, so it must be rewound before
                             // the copy is read.
-                            stream3.Seek(0L, SeekOrigin.Begin);
-                            reader.Read(buffer2, 0, (int)stream3.Length);
-                            return buffer2;
+                            output.Seek(0L, SeekOrigin.Begin);
+                            reader.Read(result, 0, (int)output.Length);
+                            return result;
                         }
                     }
                 }
