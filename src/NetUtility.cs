@@ -218,8 +218,7 @@ namespace PriviZo.SDK.NetServices
                 // Same 32-character lowercase hex form, built from the gb2312 bytes.
                 sb.Append(temp[i].ToString("x").PadLeft(2, '0'));
             }
-            string ss = sb.ToString();
-            return ss;
+            return sb.ToString();
         }
 
         /// <summary>
@@ -277,10 +276,9 @@ namespace PriviZo.SDK.NetServices
                 cStream.Write(encryptData, 0, encryptData.Length);
                 cStream.FlushFinalBlock();
 
-                System.Text.Encoding encode = System.Text.Encoding.UTF8;
                 // Expects UTF-8 plaintext, as produced by Encrypt. A wrong key or bad Base64 gives
                 // "".
-                return encode.GetString(mStream.ToArray());
+                return Encoding.UTF8.GetString(mStream.ToArray());
             }
             catch
             {

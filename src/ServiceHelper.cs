@@ -129,13 +129,12 @@ namespace PriviZo.SDK.NetServices
                     // login cookie and returns true.
                     if (cookies != null)
                     {
-                        string reString = cookies;
                         string name, value, urlCookie;
                         int index;
 
                         // Accepts "?a=1; LoginInfo=abc" and keeps only parts containing LoginInfo.
                         // For that input the cookie value is "abc".
-                        cookies = reString.TrimStart(new char[] { '?' });
+                        cookies = cookies.TrimStart(new char[] { '?' });
                         foreach (string cookie in cookies.Split(new char[] { ';' }))
                         {
                             name = string.Empty;
