@@ -367,7 +367,7 @@ namespace PriviZo.SDK.NetServices
                                 using (FileStream streamWriter = File.Create(targetPath))
                                 {
                                     int size = 2048;
-                                    byte[] data = new byte[2048];
+                                    byte[] data = new byte[size];
                                     while (true)
                                     {
                                         // ZipInputStream returns only the current entry's data and gives 0
